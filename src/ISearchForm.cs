@@ -1,0 +1,6 @@
+namespace torrelio
+{
+    public interface ISearchForm
+    {
+    }
+}
