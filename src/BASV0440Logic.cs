@@ -512,7 +512,7 @@ namespace torrelio
                     //希望納期
                     setCellString(oSheet, rowIndex, 9, DbUtil.getDbStringNoTrim(list["nonyu_ymd"]));
                     //発注残
-                    setCellValue(oSheet, rowIndex, 10, DbUtil.getDbStringNoTrim(list["haccyu_suryo"]));
+                    setCellValue(oSheet, rowIndex, 10, DbUtil.getDbStringNoTrim(list["hacyu_zan"]));
                     //種別
                     setCellString(oSheet, rowIndex, 11, DbUtil.getDbStringNoTrim(list["syubetsu"]));
                     //合計
