@@ -13,7 +13,6 @@ namespace torrelio
 
         public BaseForm()
         {
-            KeyPreview = true;
             StartPosition = FormStartPosition.CenterScreen;
         }
 
@@ -53,17 +52,19 @@ namespace torrelio
         }
 
         // Fnn / Shift+Fnn は btnFnn / btnSFnn を押す
-        protected override void OnKeyDown(KeyEventArgs e)
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            base.OnKeyDown(e);
-            if (e.KeyCode >= Keys.F1 && e.KeyCode <= Keys.F12)
+            Keys key = keyData & Keys.KeyCode;
+            if (key >= Keys.F1 && key <= Keys.F12)
             {
-                Button button = getControl((e.Shift ? "btnSF" : "btnF") + (e.KeyCode - Keys.F1 + 1).ToString("00")) as Button;
+                Button button = getControl(((keyData & Keys.Shift) != 0 ? "btnSF" : "btnF") + (key - Keys.F1 + 1).ToString("00")) as Button;
                 if (button != null && button.Visible && button.Enabled)
                 {
                     button.PerformClick();
+                    return true;
                 }
             }
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         protected virtual void pickRow(int rowIndex)
