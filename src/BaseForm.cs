@@ -36,7 +36,8 @@ namespace torrelio
         }
 
         /// <summary>
-        /// コマンド「method[,arg...]」: string[]を取るメソッドには分割した配列を、ほかは引数を型変換して渡す
+        /// コマンド「method[,arg...]」: string[]を取るメソッドには分割した配列を、ほかは引数を型変換して渡す。
+        /// 処理の例外はメッセージで伝えて画面を続ける
         /// </summary>
         public void runCommand(String command)
         {
@@ -48,7 +49,14 @@ namespace torrelio
             {
                 args[i] = parameters[i].ParameterType == typeof(String[]) ? paramAry : Convert.ChangeType(paramAry[i + 1], parameters[i].ParameterType);
             }
-            method.Invoke(logic, args);
+            try
+            {
+                method.Invoke(logic, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                MessageBox.Show(e.InnerException.Message, Text);
+            }
         }
 
         // Fnn / Shift+Fnn は btnFnn / btnSFnn を押す

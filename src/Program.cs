@@ -10,8 +10,6 @@ namespace torrelio
         public static void Main()
         {
             login();
-            // 処理の例外は伝えて画面を続ける
-            Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.GetBaseException().Message, "BASV0440");
             Application.Run(new BASV0440());
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
@@ -53,7 +54,15 @@ namespace torrelio
             }
             if (preview)
             {
-                Process.Start(filename);
+                try
+                {
+                    Process.Start(filename);
+                }
+                catch (Win32Exception)
+                {
+                    // Mono は .xlsx を関連付けで開かない: デスクトップの xdg-open で開く
+                    Process.Start("xdg-open", "\"" + filename + "\"");
+                }
             }
             return true;
         }

@@ -268,9 +268,9 @@ namespace torrelio
         {
             BASV0440 form = open();
             form.logic.setFieldString("sir_cd", "S003");
-            answer(file(workbook(new Object[] { "H001", "緑茶", 4, 1000 }, new Object[] { "H002", "紙コップ", 0, 600 })), press("OK"));
-            Assert.ThrowsAny<Exception>(() => click(form, "btnSF01"));
-            Assert.Equal(new[] { "HMSVCOMN_23 3行目でエラーが発生しました。" }, messages.ToArray());
+            answer(file(workbook(new Object[] { "H001", "緑茶", 4, 1000 }, new Object[] { "H002", "紙コップ", 0, 600 })), press("OK"), press("OK"));
+            click(form, "btnSF01");
+            Assert.Equal(new[] { "HMSVCOMN_23 3行目でエラーが発生しました。", "発注残一覧 Attempted to divide by zero." }, messages.ToArray());
             Assert.Empty(query("select * from t_hacyu where den_no > 3"));
             Assert.Empty(query("select * from w_import_m"));
             Assert.Empty(query("select * from w_import_h"));
