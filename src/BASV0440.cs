@@ -54,10 +54,10 @@ namespace torrelio
             addButton(panel, "btnF10", "F10 印刷", "report");
             addButton(addPanel(cond, "grp_print-mng"), "btnF11", "F11 印刷済解除", "clearPrint");
 
-            BaseGrid grid = addGrid(split.Panel2, "sel_flg:選択:40:c,den_no:発注No:60,row_no:行:40,sir_nm:仕入先:210,tok_nm:得意先:100,"
+            BaseGrid grid = addGrid(split.Panel2, "sel_flg:選択:40:c,den_no:発注No:60,row_no:行:40,sir_nm:仕入先:250,tok_nm:得意先:100,"
                 + "hin_cd:品目コード:100,hin_nm:品名:250,jan_cd:JAN:110,tani:単位:50,tanka:単価:80,tankaf2:単価:80,hacyu_su:数量:60,"
                 + "kingaku:金額:80,nonyu_ymd:希望納期:80,ans_nonyu_ymd:回答納期:80,hacyu_zan:発注残:60,prc_sts:状況:50,"
-                + "print_ymd:印刷日:80,biko1:備考1:310,biko2:備考2:120,meisai_biko:明細備考:120");
+                + "print_ymd:印刷日:80,biko1:備考1:400,biko2:備考2:120,meisai_biko:明細備考:120");
             grid.Columns["tok_nm"].Visible = false;
             grid.settingColType("tankaf2", "f2");
             grid.Tag = "dispatch,setting_list";
