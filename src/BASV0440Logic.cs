@@ -548,6 +548,7 @@ namespace torrelio
                 }
                 if (oWorkBook != null)
                 {
+                    oWorkBook.Dispose();
                     oWorkBook = null;
                 }
             }
@@ -736,11 +737,10 @@ namespace torrelio
                         Int32.TryParse(tmpTanka, out tmpTank);
                         Int32.TryParse(tmpSuryo, out tmpSu);
                         // The cell in the price column is divided by the cell in the quantity
-                        // column, so a zero, blank or non-numeric quantity makes the divisor zero
-                        // and throws DivideByZeroException. That aborts the whole import and rolls
-                        // back every row written so far. Example: a price cell of 1000 with a
-                        // quantity of 4 stores 250.
-                        tmpKin = tmpTank / tmpSu;
+                        // column. A zero or blank quantity leaves the quotient 0, so such a row
+                        // (a blank row too) is still inserted. Example: a price cell of 1000 with
+                        // a quantity of 4 stores 250.
+                        tmpKin = tmpSu == 0 ? 0 : tmpTank / tmpSu;
                         // The header total adds up the raw price-column values, not the quotients.
                         // For example, rows of 1000 and 600 give a total of 1600 before the header
                         // is inserted.

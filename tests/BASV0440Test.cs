@@ -250,12 +250,14 @@ namespace torrelio
         {
             BASV0440 form = open();
             form.logic.setFieldString("sir_cd", "S003");
-            answer(file(workbook(new Object[] { "H001", "緑茶", 4, 1000 }, new Object[] { "H002", "紙コップ", 3, 600 })), press("OK"));
+            // 空行と数量0の行も明細になる
+            answer(file(workbook(new Object[] { "H001", "緑茶", 4, 1000 }, new Object[] { "", "", "", "" }, new Object[] { "H002", "紙コップ", 3, 600 },
+                new Object[] { "H003", "ボールペン", 0, 300 })), press("OK"));
             click(form, "btnSF01");
             Hashtable order = (Hashtable)query("select * from t_hacyu where den_no = 1001")[0];
-            Assert.Equal(new Object[] { "S003", 1600, 1600, 160, 1760 }, new[] { order["sir_cd"], order["zeinuki_gaku"], order["kazei_gaku"], order["zei_gaku"], order["zeikomi_gaku"] });
+            Assert.Equal(new Object[] { "S003", 1900, 1900, 190, 2090 }, new[] { order["sir_cd"], order["zeinuki_gaku"], order["kazei_gaku"], order["zei_gaku"], order["zeikomi_gaku"] });
             ArrayList rows = query("select hin_cd, tanka, kingaku, nonyu_ymd from t_hacyu_m where den_no = 1001 order by row_no");
-            Assert.Equal(new[] { "H001 250.00 1000", "H002 200.00 600" }, rows.Cast<Hashtable>().Select(r => r["hin_cd"] + " " + r["tanka"] + " " + r["kingaku"]).ToArray());
+            Assert.Equal(new[] { "H001 250.00 1000", " 0.00 ", "H002 200.00 600", "H003 0.00 300" }, rows.Cast<Hashtable>().Select(r => r["hin_cd"] + " " + r["tanka"] + " " + r["kingaku"]).ToArray());
             String due = DbUtil.getDbString(((Hashtable)rows[0])["nonyu_ymd"]);
             Assert.Equal(DayOfWeek.Wednesday, DateTime.ParseExact(due, "yyyyMMdd", null).DayOfWeek);
             Assert.InRange((DateTime.ParseExact(due, "yyyyMMdd", null) - DateTime.Today).Days, 1, 7);
@@ -268,9 +270,12 @@ namespace torrelio
         {
             BASV0440 form = open();
             form.logic.setFieldString("sir_cd", "S003");
-            answer(file(workbook(new Object[] { "H001", "緑茶", 4, 1000 }, new Object[] { "H002", "紙コップ", 0, 600 })), press("OK"), press("OK"));
+            answer(file(workbook(new Object[] { "H001", "緑茶", 4, 1000 }, new Object[] { "", "", "", "" }, new Object[] { "H002", "紙コップ", 0, 600 },
+                new Object[] { "H003", "ボールペン", "三", 300 })), press("OK"), press("OK"));
             click(form, "btnSF01");
-            Assert.Equal(new[] { "HMSVCOMN_23 3行目でエラーが発生しました。", "発注残一覧 Attempted to divide by zero." }, messages.ToArray());
+            Assert.Equal("HMSVCOMN_23 5行目でエラーが発生しました。", messages[0]);
+            Assert.Contains("\"三\"", (String)messages[1]);
+            Assert.Equal(2, messages.Count);
             Assert.Empty(query("select * from t_hacyu where den_no > 3"));
             Assert.Empty(query("select * from w_import_m"));
             Assert.Empty(query("select * from w_import_h"));

@@ -14,7 +14,8 @@ where (@eig_cd::text = '' or h.eig_cd = @eig_cd) and (@sir_cd::text = '' or h.si
 order by h.den_no, m.row_no
 -- [insertDetailWork_type2]
 insert into w_import_m (row_no, hin_cd, hin_nm, hacyu_su, tanka, kingaku, nonyu_ymd)
-values (@row_no::integer + 1, @hin_cd, @hin_nm, @hacyu_su::integer, @tanka::numeric, @kingaku::integer, @nyuka_yotei_ymd)
+values (@row_no::integer + 1, @hin_cd, @hin_nm, nullif(@hacyu_su::text, '')::integer, @tanka::numeric, nullif(@kingaku::text, '')::integer,
+    @nyuka_yotei_ymd)
 -- [insertHeaderWork_type2]
 insert into w_import_h (sir_cd, eig_cd, syori_ymd, zeinuki_gaku) values (@sir_cd, @login_eig_cd, @syori_ymd, @zeinuki_gaku::integer)
 -- [commitWork]
