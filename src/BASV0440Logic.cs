@@ -184,13 +184,13 @@ namespace torrelio
             if ("1".Equals(CodeUtil.getName("99", "vbk2-v0440")))
             {
                 int biko2Width = 110;
-                String tmpBiko2Witdh = CodeUtil.getValue("99", "vbk2-v0440", "koumoku2");
-                if (!String.IsNullOrEmpty(tmpBiko2Witdh))
+                String tmpBiko2Width = CodeUtil.getValue("99", "vbk2-v0440", "koumoku2");
+                if (!String.IsNullOrEmpty(tmpBiko2Width))
                 {
                     // Int32.Parse throws on a value that is not numeric, unlike the item-code
                     // width above. Remarks 2 shrinks by 110 minus the configured width, so a
                     // setting of 80 takes 30 off it and 80 off the supplier name.
-                    biko2Width = Int32.Parse(tmpBiko2Witdh);
+                    biko2Width = Int32.Parse(tmpBiko2Width);
                     grdList.Columns["biko2"].Width -= 110 - biko2Width;
                 }
                 grdList.Columns["sir_nm"].Width -= biko2Width;
@@ -328,7 +328,7 @@ namespace torrelio
             String[] showFields = (String[])grd.getShowFields().ToArray(typeof(String));
             Color bgCyan = GlobalInf.getSystemColor("cyan");
             Color bgGray = GlobalInf.getSystemColor("gray");
-            Color bgLime = GlobalInf.getSystemColor("red");
+            Color bgRed = GlobalInf.getSystemColor("red");
             String nowDate = getNowDate();
             foreach (DataGridViewRow dr in grd.Rows)
             {
@@ -353,11 +353,10 @@ namespace torrelio
                 // 納期遅れは赤
                 String nouki = grd.readCellString(dr.Index, "nonyu_ymd");
                 // This compares strings in the same format as getNowDate, so the comparison
-                // matches date order. A due date earlier than today is painted with the color
-                // looked up under "red".
+                // matches date order. A due date earlier than today is painted red.
                 if (!String.IsNullOrEmpty(nouki) && nouki.CompareTo(nowDate) < 0)
                 {
-                    grd.setBackColor(dr, "nonyu_ymd", bgLime);
+                    grd.setBackColor(dr, "nonyu_ymd", bgRed);
                 }
             }
         }
@@ -791,10 +790,8 @@ namespace torrelio
                 // rows are deleted last. All of it stays inside the same transaction until
                 // commitTran.
                 updateScript("commitWork");
-                String aratabe = "0";
                 selectScript("getNewDenNo");
-                aratabe = getSessionString("new_den");
-                setSessionLocalString("hacyu_no", aratabe);
+                setSessionLocalString("hacyu_no", getSessionString("new_den"));
                 updateScript("updKingaku");
                 updateScript("updWorkKazei");
                 updateScript("updWorkZei");
