@@ -91,10 +91,10 @@ namespace torrelio
             }
             // パラメータ連動
             BaseTextBox catCd = (BaseTextBox)thisForm.getControl("cat_cd");
-            ((BaseTextBox)thisForm.getControl("cat_cd")).ParentConnectMode = pCmb;
+            catCd.ParentConnectMode = pCmb;
             if (!pCmb)
             {
-                ((BaseTextBox)thisForm.getControl("cat_cd")).ParentCode = null;
+                catCd.ParentCode = null;
             }
             // 単明取込表示
             setFieldVisible("tok_tan", "1".Equals(CodeUtil.getName("99", "ttan-v0440")));
@@ -153,7 +153,6 @@ namespace torrelio
             // 品目コード表示
             if ("1".Equals(CodeUtil.getName("99", "hcd-v0440")))
             {
-                grdList = (BaseGrid)thisForm.getControl("grdList");
                 int tmpHcdWidth = 195;
                 String tmpWidth = CodeUtil.getValue("99", "hcd-v0440", "koumoku2");
                 if (!String.IsNullOrEmpty(tmpWidth))
@@ -178,7 +177,6 @@ namespace torrelio
                 // over the space the remarks column used.
                 int biko1Width = grdList.Columns["biko1"].Width;
                 setListColVisible("grdList", new string[] { "biko1" }, false, false);
-                grdList = (BaseGrid)thisForm.getControl("grdList");
                 grdList.Columns["hin_nm"].Width += biko1Width;
             }
             if ("1".Equals(CodeUtil.getName("99", "vbk2-v0440")))
@@ -202,7 +200,6 @@ namespace torrelio
             // 発注書印刷
             if ("1".Equals(CodeUtil.getName("99", "prtd-v0440")))
             {
-                grdList = (BaseGrid)thisForm.getControl("grdList");
                 grdList.Columns["sir_nm"].Width -= 90;
             }
             else
@@ -326,7 +323,6 @@ namespace torrelio
             // These colors are looked up once per pass, and every visible, non-new row is then
             // painted.
             String[] showFields = (String[])grd.getShowFields().ToArray(typeof(String));
-            Color bgCyan = GlobalInf.getSystemColor("cyan");
             Color bgGray = GlobalInf.getSystemColor("gray");
             Color bgRed = GlobalInf.getSystemColor("red");
             String nowDate = getNowDate();
@@ -440,9 +436,6 @@ namespace torrelio
         /// </summary>
         private bool doExport(string outputFilename)
         {
-            // SessionHashtable作成
-            Hashtable sessionHash = new Hashtable();
-
             // ExcelIO宣言
             XLWorkbook oWorkBook = null;
             IXLWorksheet oSheet = null;
@@ -617,7 +610,6 @@ namespace torrelio
             {
                 cursorWait(thisForm);
                 createSession();
-                String importType = this.importType;
                 // Only import type "1" is handled. Any other non-empty setting shows the button,
                 // but this call then does nothing.
                 if ("1".Equals(importType))
@@ -661,13 +653,6 @@ namespace torrelio
                 String nowDate = getNowDate();
                 setSessionLocalString("sir_cd", getFieldString("sir_cd"));
                 setSessionLocalString("syori_ymd", nowDate);
-                ArrayList shinArray = new ArrayList();
-                ArrayList sirArray = new ArrayList();
-                ArrayList hinArray = new ArrayList();
-                ArrayList suArray = new ArrayList();
-                ArrayList tanArray = new ArrayList();
-                ArrayList biko1Array = new ArrayList();
-                ArrayList biko2Array = new ArrayList();
 
                 int shinCol = 2;
                 int sirCol = 3;
