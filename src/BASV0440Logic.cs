@@ -658,8 +658,8 @@ namespace torrelio
                 int sirCol = 3;
                 int hinCol = 4;
                 int suCol = 6;
-                int tanCol = 7;
-                int biko1Col = 5;
+                int kinCol = 7;
+                int hinNmCol = 5;
                 int biko2Col = 8;
                 int biko3Col = 9;
                 int tmpLoopIndex = hinCol;
@@ -710,35 +710,30 @@ namespace torrelio
                         String tmpShin = getCellString(oSheet, excelRow, shinCol);
                         String tmpSir = getCellString(oSheet, excelRow, sirCol);
                         String tmpHin = getCellString(oSheet, excelRow, hinCol);
-                        String tmpBiko1 = getCellString(oSheet, excelRow, biko1Col);
+                        String tmpHinNm = getCellString(oSheet, excelRow, hinNmCol);
                         String tmpSuryo = getCellString(oSheet, excelRow, suCol);
-                        String tmpTanka = getCellString(oSheet, excelRow, tanCol);
+                        String tmpKingaku = getCellString(oSheet, excelRow, kinCol);
                         String tmpBiko2 = getCellString(oSheet, excelRow, biko2Col);
                         String tmpBiko3 = getCellString(oSheet, excelRow, biko3Col);
-                        int tmpTank = 0;
-                        int tmpSu = 0;
                         int tmpKin = 0;
-                        Int32.TryParse(tmpTanka, out tmpTank);
+                        int tmpSu = 0;
+                        int tmpTan = 0;
+                        Int32.TryParse(tmpKingaku, out tmpKin);
                         Int32.TryParse(tmpSuryo, out tmpSu);
-                        // The cell in the price column is divided by the cell in the quantity
-                        // column. A zero or blank quantity leaves the quotient 0, so such a row
-                        // (a blank row too) is still inserted. Example: a price cell of 1000 with
-                        // a quantity of 4 stores 250.
-                        tmpKin = tmpSu == 0 ? 0 : tmpTank / tmpSu;
-                        // The header total adds up the raw price-column values, not the quotients.
-                        // For example, rows of 1000 and 600 give a total of 1600 before the header
-                        // is inserted.
-                        oldKingaku += tmpTank;
-                        String tmpKingaku = tmpKin.ToString();
+                        // The unit price is the amount divided by the quantity. A zero or blank
+                        // quantity leaves it 0, so such a row (a blank row too) is still inserted.
+                        // Example: an amount of 1000 with a quantity of 4 stores 250.
+                        tmpTan = tmpSu == 0 ? 0 : tmpKin / tmpSu;
+                        // The header total adds up the amounts. For example, rows of 1000 and 600
+                        // give a total of 1600 before the header is inserted.
+                        oldKingaku += tmpKin;
+                        String tmpTanka = tmpTan.ToString();
                         setSessionLocalString("row_no", sqlNullValue(rowNo.ToString()));
                         setSessionLocalString("hin_cd", sqlString(tmpHin));
-                        setSessionLocalString("hin_nm", sqlString(tmpBiko1));
+                        setSessionLocalString("hin_nm", sqlString(tmpHinNm));
                         setSessionLocalString("hacyu_su", sqlString(tmpSuryo));
-                        // The "tanka" field gets the per-unit quotient and "kingaku" gets the raw
-                        // price cell, so the two columns are filled the opposite way from their
-                        // cell names.
-                        setSessionLocalString("tanka", sqlString(tmpKingaku));
-                        setSessionLocalString("kingaku", sqlString(tmpTanka));
+                        setSessionLocalString("tanka", sqlString(tmpTanka));
+                        setSessionLocalString("kingaku", sqlString(tmpKingaku));
                         updateScript("insertDetailWork_type2");
                         rowNo++;
                     }
